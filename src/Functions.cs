@@ -11,8 +11,9 @@ namespace QuaroNex
 {
     public class Functions
     {
-        private static readonly ILog logger = LogManager.GetLogger(typeof(Functions).GetType());
+        private static readonly ILog logger = LogManager.GetLogger(typeof(Functions));
         private bool IsRegFile;
+        private bool IsRegFailed;
 
         private Configuration configuration;
 
@@ -170,6 +171,10 @@ namespace QuaroNex
             }
 
             string result = ""; //存放回调消息
+            if (IsRegFailed)
+            {
+                return new List<string> { "false", "文件关联注册不成功，请以管理员身份重试" };
+            }
             return new List<string> { "success", result };
         }
 
@@ -180,7 +185,7 @@ namespace QuaroNex
         private void RegFileByAreaAliasName(string AreaAliasName, string FileFilter, string FileViewPath, string EXEPath, string ZBIcon, string DYIcon, string BDIcon, string TBIcon, string nTBIcon,string EtbpIcon)
         {
             RegFile(FileFilter + ".ZBResource", AreaAliasName + ".ZBResource", ZBIcon, FileViewPath);
-            RegFile(FileFilter + ".DYResource", AreaAliasName + ".DYResource", ZBIcon, FileViewPath);
+            RegFile(FileFilter + ".DYResource", AreaAliasName + ".DYResource", DYIcon, FileViewPath);
             RegFile(FileFilter + ".ZBAlone", AreaAliasName + ".ZBAlone", ZBIcon, FileViewPath);
             //2020-09-17为了定时填报任务能打开DYResource资源文件而新增
             RegFile(FileFilter + ".其他附件", AreaAliasName + ".其他附件", DYIcon, FileViewPath);
@@ -268,11 +273,13 @@ namespace QuaroNex
         /// </summary>
         private void RegFile(string prefx, string Name, string Icon, string ExePath)
         {
+            RegistryKey prefxkey = null;
+            RegistryKey Namekey = null;
             try
             {
-                RegistryKey prefxkey = Registry.ClassesRoot.OpenSubKey(prefx, true);
+                prefxkey = Registry.ClassesRoot.OpenSubKey(prefx, true);
 
-                RegistryKey Namekey = Registry.ClassesRoot.OpenSubKey(Name, true);
+                Namekey = Registry.ClassesRoot.OpenSubKey(Name, true);
 
                 bool IsRegArea = true;
 
@@ -337,6 +344,7 @@ namespace QuaroNex
                     {
                         // The whole tree is deleted before recreating, so any other values or
                         // subkeys under the prefix are lost.
+                        prefxkey.Close();
                         Registry.ClassesRoot.DeleteSubKeyTree(prefx);
                     }
                     prefxkey = Registry.ClassesRoot.CreateSubKey(prefx);
@@ -346,6 +354,7 @@ namespace QuaroNex
                 {
                     if (Namekey != null)
                     {
+                        Namekey.Close();
                         Registry.ClassesRoot.DeleteSubKeyTree(Name);
                     }
                     Namekey = Registry.ClassesRoot.CreateSubKey(Name);
@@ -363,6 +372,12 @@ namespace QuaroNex
             catch (Exception ex)
             {
                 logger.Error("注册不成功：", ex);
+                IsRegFailed = true;
+            }
+            finally
+            {
+                prefxkey?.Close();
+                Namekey?.Close();
             }
         }
 
