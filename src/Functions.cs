@@ -34,7 +34,7 @@ namespace QuaroNex
             string msgFileName = map["msgFileName"];
 
             //工具包文件路径
-            string sourcFilePath = map["sourcFilePath"];
+            string sourceFilePath = map["sourcFilePath"];
 
             string tempPath = map["tempPath"];
 
@@ -45,8 +45,8 @@ namespace QuaroNex
             DirectoryOpi.TruncateDirPath(tempPath, true);
 
             //将正在使用的工具包复制到临时目录，然后进行加工
-            string tempToolFile = tempPath + @"\" + Path.GetExtension(sourcFilePath);
-            FileOpi.Copy(sourcFilePath, tempToolFile, true);
+            string tempToolFile = tempPath + @"\" + Path.GetExtension(sourceFilePath);
+            FileOpi.Copy(sourceFilePath, tempToolFile, true);
 
             //生成报表包。并删除可能存在的同名包
             string msgFileFullName = ToolsPath + @"\.MSG";
@@ -149,12 +149,12 @@ namespace QuaroNex
             {
                 //多设计范围写法进入
 
-                string[] AreaAliasName1 = AreaAliasName.Split('★');
-                string[] FileFilter1 = FileFilter.Split('★');
+                string[] AreaAliasNames = AreaAliasName.Split('★');
+                string[] FileFilters = FileFilter.Split('★');
 
-                for (int i = 0; i < AreaAliasName1.Length; i++)
+                for (int i = 0; i < AreaAliasNames.Length; i++)
                 {
-                    RegFileByAreaAliasName(AreaAliasName1[i], FileFilter1[i], FileViewPath, EXEPath, ZBIcon, DYIcon, BDIcon, TBIcon, nTBIcon, EtbpIcon);
+                    RegFileByAreaAliasName(AreaAliasNames[i], FileFilters[i], FileViewPath, EXEPath, ZBIcon, DYIcon, BDIcon, TBIcon, nTBIcon, EtbpIcon);
                 }
             }
             else
@@ -311,9 +311,9 @@ namespace QuaroNex
                     {
                         // A missing DefaultIcon or command subkey throws here; the catch logs it
                         // and IsReg stays true, so the key is rebuilt.
-                        string stricon1 = Namekey.OpenSubKey("DefaultIcon", true).GetValue("").ToString();
-                        string stricon2 = Namekey.OpenSubKey(@"shell\open\command", true).GetValue("").ToString();
-                        if (stricon1.Equals(Icon) && stricon2.Equals(ExePath + @" ""%1"""))
+                        string strIcon = Namekey.OpenSubKey("DefaultIcon", true).GetValue("").ToString();
+                        string strCommand = Namekey.OpenSubKey(@"shell\open\command", true).GetValue("").ToString();
+                        if (strIcon.Equals(Icon) && strCommand.Equals(ExePath + @" ""%1"""))
                         {
                             IsReg = false;
                         }
