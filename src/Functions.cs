@@ -317,11 +317,11 @@ namespace QuaroNex
                         {
                             IsReg = false;
                         }
-                        
-                            // A non-empty TerminalVersion setting keeps an existing Name key as it
-                            // is, even when its icon or command differs; only the prefix key can
-                            // still be rewritten.
-                            if (configuration.AppSettings.Settings["TerminalVersion"] != null && !string.IsNullOrEmpty(configuration.AppSettings.Settings["TerminalVersion"].Value))
+
+                        // A non-empty TerminalVersion setting keeps an existing Name key as it
+                        // is, even when its icon or command differs; only the prefix key can
+                        // still be rewritten.
+                        if (configuration.AppSettings.Settings["TerminalVersion"] != null && !string.IsNullOrEmpty(configuration.AppSettings.Settings["TerminalVersion"].Value))
                         {
                             IsReg = false;
                         }
